@@ -78,7 +78,7 @@ namespace Plugin
                 .Enrich.WithProperty("ReleaseType", environment)
                 .WriteTo.Sentry(item =>
                 {
-                    item.Dsn = "<SENTRY_DSN>";
+                    item.Dsn = Consts.SentryDsn;
                     item.SendDefaultPii = true;
                     item.StackTraceMode = Sentry.StackTraceMode.Enhanced;
                     item.MaxBreadcrumbs = 300;

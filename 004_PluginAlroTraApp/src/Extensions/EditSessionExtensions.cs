@@ -1,6 +1,8 @@
 namespace Plugin.AlroTra.App.Extensions
 {
     using Resto.Front.Api;
+
+    using PluginContext = Plugin.AlroTra.PluginContext;
     using Resto.Front.Api.Editors;
 
     /// <summary>

@@ -4,6 +4,8 @@ namespace Plugin.AlroTra.App.Extensions
     using System.Xml.Linq;
 
     using Resto.Front.Api;
+
+    using PluginContext = Plugin.AlroTra.PluginContext;
     using Resto.Front.Api.Data.Orders;
     using Resto.Front.Api.Data.Print;
 

@@ -11,6 +11,8 @@ namespace Plugin.AlroTra.App.Handlers
     using Polly;
 
     using Resto.Front.Api;
+
+    using PluginContext = Plugin.AlroTra.PluginContext;
     using Resto.Front.Api.Data.Common;
     using Resto.Front.Api.Data.Orders;
     using Resto.Front.Api.Exceptions;

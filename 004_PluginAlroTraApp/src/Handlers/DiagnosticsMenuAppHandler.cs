@@ -8,6 +8,8 @@ namespace Plugin.AlroTra.App.Handlers
     using Plugin.AlroTra.App.Wpf.Views;
 
     using Resto.Front.Api;
+
+    using PluginContext = Plugin.AlroTra.PluginContext;
     using Resto.Front.Api.UI;
 
     using Serilog;
@@ -29,8 +31,8 @@ namespace Plugin.AlroTra.App.Handlers
         {
             var compositeDisposable = new CompositeDisposable();
             compositeDisposable.Add(PluginContext.Operations.AddButtonToPluginsMenu("MenuApp diagnostics", OpenMenuAppDiagnostics));
-            // The diagnostics view opens both from the plugins menu and automatically whenever a
-            // cafe session opens.
+            // The diagnostics view opens from the plugins menu, and by itself when a cafe session
+            // opens if the saved MenuApp settings ask for it (OpenDiagnostic).
             compositeDisposable.Add(PluginContext.Notifications.CafeSessionOpening.Subscribe(OpenMenuAppDiagnostics));
             _subscription = compositeDisposable;
         }
@@ -45,7 +47,10 @@ namespace Plugin.AlroTra.App.Handlers
         {
             // The session-opening notification supplies its arguments in the reverse tuple order,
             // so they are swapped here to reuse the menu handler.
-            OpenMenuAppDiagnostics((arg.viewManager, arg.printer));
+            if (PluginContext.MenuAppConfig.OpenDiagnostic)
+            {
+                OpenMenuAppDiagnostics((arg.viewManager, arg.printer));
+            }
         }
 
         /// <summary>

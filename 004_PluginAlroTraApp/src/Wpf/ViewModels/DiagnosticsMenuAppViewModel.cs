@@ -61,7 +61,7 @@ namespace Plugin.AlroTra.App.Wpf.ViewModels
                 _diagnosticsItems = DiagnosticCommand.ToProperty(this, x => x.DiagnosticsItems);
                 // Starts the diagnostics right away without waiting, so the window opens while the
                 // checks run in the background.
-                DiagnosticCommand.Execute().RunAsync();
+                DiagnosticCommand.Execute().RunAsync(System.Threading.CancellationToken.None);
 
                 // Exceptions from either command are only logged; without these subscriptions
                 // ReactiveUI would rethrow them and bring down the host.

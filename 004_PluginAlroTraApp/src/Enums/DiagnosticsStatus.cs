@@ -1,0 +1,11 @@
+namespace Plugin.AlroTra.App.Enums
+{
+    /// <summary>
+    /// Результат проверки диагностики
+    /// </summary>
+    public enum DiagnosticsStatus
+    {
+        Success,
+        Error
+    }
+}

@@ -1,0 +1,89 @@
+namespace Plugin.AlroTra.App.Extensions.MenuApp
+{
+    using System;
+    using System.Linq;
+
+    using Clients.MenuApp.Enums;
+    using Clients.MenuApp.Models;
+
+    using Plugin.AlroTra.App.Extensions;
+
+    using Resto.Front.Api;
+    using Resto.Front.Api.Data.Orders;
+
+    /// <summary>
+    /// Расширения для работы заказов с MenuApp
+    /// </summary>
+    public static class MenuAppExtensions
+    {
+        /// <summary>
+        /// Название типа оплаты хоста для скидок MenuApp
+        /// </summary>
+        public const string DiscountPaymentTypeName = "MenuApp";
+
+        public const string CouponKey = "MenuAppCoupon";
+
+        public const string CardNumberKey = "MenuAppCardNumber";
+
+        /// <summary>
+        /// Тип оплаты для скидки MenuApp; null, если на хосте его нет
+        /// </summary>
+        public static IPaymentType GetMenuAppDiscountPaymentType(this IOperationService operationService)
+        {
+            return operationService.GetPaymentTypes().FirstOrDefault(paymentType => paymentType.Name == DiscountPaymentTypeName);
+        }
+
+        /// <summary>
+        /// Чек MenuApp из заказа
+        /// </summary>
+        public static Ticket ToMenuAppTicket(this IOrder order)
+        {
+            return new Ticket
+            {
+                Id = order.Id.ToString(),
+                OrderType = order is IDeliveryOrder ? OrderType.Delivery : OrderType.DineIn,
+                Subtotal = order.Items.Sum(item => item.Amount * item.Price),
+                Total = order.ResultSum,
+                Items = order.Items.Select(item => new OrderItem { Name = item.Name, Quantity = item.Amount, PriceLevel = new PriceLevel { Price = item.Price } }).ToArray()
+            };
+        }
+
+        /// <summary>
+        /// Сохраняет купон в заказе
+        /// </summary>
+        /// <returns>
+        /// Заказ, каким его теперь держит хост
+        /// </returns>
+        public static IOrder SetMenuAppCoupon(this IOrder order, string coupon, IOperationService operationService)
+        {
+            return SetData(order, CouponKey, coupon, operationService);
+        }
+
+        /// <summary>
+        /// Добавляет в заказ оплату скидки MenuApp
+        /// </summary>
+        public static IOrder AddMenuAppDiscount(this IOrder order, decimal discount, IOperationService operationService)
+        {
+            var paymentType = operationService.GetMenuAppDiscountPaymentType()
+                              ?? throw new InvalidOperationException("Не найден тип оплаты для скидки MenuApp");
+            var editSession = operationService.CreateEditSession();
+            editSession.AddPaymentItem(discount, paymentType, order);
+            return editSession.SubmitChanges(operationService).Orders.Single(item => item.Id == order.Id);
+        }
+
+        /// <summary>
+        /// Сохраняет номер карты в заказе
+        /// </summary>
+        public static IOrder SetMenuAppCardNumber(this IOrder order, string cardNumber, IOperationService operationService)
+        {
+            return SetData(order, CardNumberKey, cardNumber, operationService);
+        }
+
+        private static IOrder SetData(IOrder order, string key, string value, IOperationService operationService)
+        {
+            var editSession = operationService.CreateEditSession();
+            editSession.AddOrderExternalData(key, value, order);
+            return editSession.SubmitChanges(operationService).Orders.Single(item => item.Id == order.Id);
+        }
+    }
+}

@@ -1,9 +1,9 @@
 namespace Plugin.AlroTra.App.Extensions
 {
     using Resto.Front.Api;
+    using Resto.Front.Api.Editors;
 
     using PluginContext = Plugin.AlroTra.PluginContext;
-    using Resto.Front.Api.Editors;
 
     /// <summary>
     /// Расширения для <see cref="IEditSession"/>

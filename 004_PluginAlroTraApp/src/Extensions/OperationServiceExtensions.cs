@@ -4,12 +4,12 @@ namespace Plugin.AlroTra.App.Extensions
     using System.Xml.Linq;
 
     using Resto.Front.Api;
-
-    using PluginContext = Plugin.AlroTra.PluginContext;
     using Resto.Front.Api.Data.Orders;
     using Resto.Front.Api.Data.Print;
 
     using Serilog;
+
+    using PluginContext = Plugin.AlroTra.PluginContext;
 
     /// <summary>
     /// Расширения для <see cref="IOperationService"/>

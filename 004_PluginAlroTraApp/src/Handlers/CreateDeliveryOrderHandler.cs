@@ -11,14 +11,14 @@ namespace Plugin.AlroTra.App.Handlers
     using Polly;
 
     using Resto.Front.Api;
-
-    using PluginContext = Plugin.AlroTra.PluginContext;
     using Resto.Front.Api.Data.Common;
     using Resto.Front.Api.Data.Orders;
     using Resto.Front.Api.Exceptions;
     using Resto.Front.Api.Extensions;
 
     using Serilog;
+
+    using PluginContext = Plugin.AlroTra.PluginContext;
 
     /// <summary>
     /// Обработчик событий создания заказа: при создании заказа доставки меняет duration

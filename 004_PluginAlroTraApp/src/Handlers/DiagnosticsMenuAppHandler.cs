@@ -8,11 +8,11 @@ namespace Plugin.AlroTra.App.Handlers
     using Plugin.AlroTra.App.Wpf.Views;
 
     using Resto.Front.Api;
-
-    using PluginContext = Plugin.AlroTra.PluginContext;
     using Resto.Front.Api.UI;
 
     using Serilog;
+
+    using PluginContext = Plugin.AlroTra.PluginContext;
 
     /// <summary>
     /// Обработчик кнопки диагностики

@@ -212,9 +212,8 @@ namespace Resto.Front.Api.InMemory
         public ISubmittedEntities SubmitChanges(ICredentials credentials, IEditSession editSession)
         {
             var session = (EditSession) editSession;
-            var changed = session.Changes.Select(change => change.Order).Distinct().ToList();
             session.Changes.ForEach(change => change.Apply(change.Order));
-            foreach (var order in changed)
+            foreach (var order in session.Orders)
             {
                 _heldBy.Remove(order.Id);
                 _orderChanged.OnNext(new EntityChangedEventArgs<IOrder>(order));

@@ -10,6 +10,7 @@ namespace Plugin.AlroTra.App.Extensions.MenuApp
 
     using Resto.Front.Api;
     using Resto.Front.Api.Data.Orders;
+    using Resto.Front.Api.Editors;
 
     /// <summary>
     /// Расширения для работы заказов с MenuApp
@@ -56,7 +57,7 @@ namespace Plugin.AlroTra.App.Extensions.MenuApp
         /// </returns>
         public static IOrder SetMenuAppCoupon(this IOrder order, string coupon, IOperationService operationService)
         {
-            return SetData(order, CouponKey, coupon, operationService);
+            return Edit(order, operationService, editSession => editSession.AddOrderExternalData(CouponKey, coupon, order));
         }
 
         /// <summary>
@@ -66,9 +67,7 @@ namespace Plugin.AlroTra.App.Extensions.MenuApp
         {
             var paymentType = operationService.GetMenuAppDiscountPaymentType()
                               ?? throw new InvalidOperationException("Не найден тип оплаты для скидки MenuApp");
-            var editSession = operationService.CreateEditSession();
-            editSession.AddPaymentItem(discount, paymentType, order);
-            return editSession.SubmitChanges(operationService).Orders.Single(item => item.Id == order.Id);
+            return Edit(order, operationService, editSession => editSession.AddPaymentItem(discount, paymentType, order));
         }
 
         /// <summary>
@@ -76,13 +75,19 @@ namespace Plugin.AlroTra.App.Extensions.MenuApp
         /// </summary>
         public static IOrder SetMenuAppCardNumber(this IOrder order, string cardNumber, IOperationService operationService)
         {
-            return SetData(order, CardNumberKey, cardNumber, operationService);
+            return Edit(order, operationService, editSession => editSession.AddOrderExternalData(CardNumberKey, cardNumber, order));
         }
 
-        private static IOrder SetData(IOrder order, string key, string value, IOperationService operationService)
+        /// <summary>
+        /// Вносит изменение в заказ в сессии редактирования от имени плагина
+        /// </summary>
+        /// <returns>
+        /// Заказ, каким его теперь держит хост
+        /// </returns>
+        private static IOrder Edit(IOrder order, IOperationService operationService, Action<IEditSession> change)
         {
             var editSession = operationService.CreateEditSession();
-            editSession.AddOrderExternalData(key, value, order);
+            change(editSession);
             return editSession.SubmitChanges(operationService).Orders.Single(item => item.Id == order.Id);
         }
     }

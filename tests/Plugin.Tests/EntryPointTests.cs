@@ -33,8 +33,11 @@ namespace Plugin.Tests
             logger.Error("error");
             logger.Information("information");
             logger.Debug("debug");
+            logger.Fatal(new InvalidOperationException("fatal"), "fatal");
+            logger.Warning(new InvalidOperationException("kept"), "warning");
 
-            Assert.Equal(new[] { "ERROR with \"exception\" (InvalidOperationException: boom)", "ERROR error", "INFO information", "WARN debug" }, host.Log.Lines);
+            Assert.Equal(new[] { "ERROR with \"exception\" (InvalidOperationException: boom)", "ERROR error", "INFO information", "WARN debug",
+                "ERROR fatal (InvalidOperationException: fatal)", "WARN warning" + Environment.NewLine + "System.InvalidOperationException: kept" }, host.Log.Lines);
         }
     }
 }

@@ -19,22 +19,25 @@ namespace Plugin.Extension.LogEventSinks
             // A null format provider renders with the current culture.
             var renderMessage = logEvent.RenderMessage(_formatProvider);
 
-            // The exception overload is used only for Error events; Warning, Debug or Fatal events
-            // with an exception lose it here.
-            if (logEvent.Level == LogEventLevel.Error &&
+            // Error and Fatal go to the host's Error, with the exception overload when there is one.
+            if (logEvent.Level >= LogEventLevel.Error &&
                 logEvent.Exception != null)
             {
                 PluginContext.Log.Error(renderMessage, logEvent.Exception);
                 return;
             }
 
-            if (logEvent.Level == LogEventLevel.Error)
+            if (logEvent.Level >= LogEventLevel.Error)
             {
                 PluginContext.Log.Error(renderMessage);
                 return;
             }
 
-            // Only Information maps to Info. Verbose, Debug, Warning and Fatal all fall through to
+            // Info and Warn take no exception, so it is written into the message.
+            if (logEvent.Exception != null)
+                renderMessage += Environment.NewLine + logEvent.Exception;
+
+            // Only Information maps to Info. Verbose, Debug and Warning all fall through to
             // Warn below.
             if (logEvent.Level == LogEventLevel.Information)
             {

@@ -46,13 +46,10 @@ namespace Plugin
         {
             try
             {
-                // These values repeat those in InitializeLogger and must be kept in step with
-                // them.
-                var (projectName, releaseVersion, environment) = ("iiko-alrotra", "0.2.4", "dev");
                 Log.Warning("Start project:{ProjectName}, version:{ReleaseVersion}, env:{ReleaseType}", 
-                    projectName,
-                    releaseVersion,
-                    environment);
+                    Consts.ProjectName,
+                    Consts.ReleaseVersion,
+                    Consts.ReleaseType);
             }
             catch (Exception exception)
             {
@@ -69,29 +66,27 @@ namespace Plugin
 
         private static void InitializeLogger()
         {
-            var (projectName, releaseVersion, environment) = ("iiko-alrotra", "0.2.4", "dev");
-            
             Log.Logger = new LoggerConfiguration()
-                .Enrich.WithProperty("ProjectName", projectName)
-                .Enrich.WithProperty("SourceName", "plugin")
-                .Enrich.WithProperty("ReleaseVersion", releaseVersion)
-                .Enrich.WithProperty("ReleaseType", environment)
+                .Enrich.WithProperty("ProjectName", Consts.ProjectName)
+                .Enrich.WithProperty("SourceName", Consts.SourceName)
+                .Enrich.WithProperty("ReleaseVersion", Consts.ReleaseVersion)
+                .Enrich.WithProperty("ReleaseType", Consts.ReleaseType)
                 .WriteTo.Sentry(item =>
                 {
                     item.Dsn = Consts.SentryDsn;
                     item.SendDefaultPii = true;
                     item.StackTraceMode = Sentry.StackTraceMode.Enhanced;
                     item.MaxBreadcrumbs = 300;
-                    item.Environment = environment;
-                    item.Release = releaseVersion;
+                    item.Environment = Consts.ReleaseType;
+                    item.Release = Consts.ReleaseVersion;
                     item.MinimumBreadcrumbLevel = LogEventLevel.Information;
                     // Warnings and above become Sentry events; Information and above are kept only
                     // as breadcrumbs on those events.
                     item.MinimumEventLevel = LogEventLevel.Warning;
-                    item.DefaultTags.Add("ProjectName", projectName);
-                    item.DefaultTags.Add("SourceName", "plugin");
-                    item.DefaultTags.Add("ReleaseVersion", releaseVersion);
-                    item.DefaultTags.Add("ReleaseType", environment);
+                    item.DefaultTags.Add("ProjectName", Consts.ProjectName);
+                    item.DefaultTags.Add("SourceName", Consts.SourceName);
+                    item.DefaultTags.Add("ReleaseVersion", Consts.ReleaseVersion);
+                    item.DefaultTags.Add("ReleaseType", Consts.ReleaseType);
                     // Host tags are read while the Sentry options are built, so the values are
                     // fixed for the life of this logger.
                     AddIikoTags(item);

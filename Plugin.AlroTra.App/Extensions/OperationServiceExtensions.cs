@@ -3,6 +3,8 @@ namespace Plugin.AlroTra.App.Extensions
     using System;
     using System.Xml.Linq;
 
+    using Plugin.Extension;
+
     using Resto.Front.Api;
     using Resto.Front.Api.Data.Orders;
     using Resto.Front.Api.Data.Print;
@@ -45,8 +47,8 @@ namespace Plugin.AlroTra.App.Extensions
                     return;
                 }
                 
-                operationService.AddErrorMessage(message, "AlroTra", timeout);
-                Log.Information("Notification [ERROR] {Sender} {Timeout}: {Message}", "AlroTra", timeout, message);
+                operationService.AddErrorMessage(message, Consts.PluginName, timeout);
+                Log.Information("Notification [ERROR] {Sender} {Timeout}: {Message}", Consts.PluginName, timeout, message);
             }
             catch (Exception ex)
             {
@@ -83,8 +85,8 @@ namespace Plugin.AlroTra.App.Extensions
                     return;
                 }
 
-                operationService.AddNotificationMessage(message, "AlroTra", timeout);
-                Log.Information("Notification [INFO] {Sender} {Timeout}: {Message}", "AlroTra", timeout, message);
+                operationService.AddNotificationMessage(message, Consts.PluginName, timeout);
+                Log.Information("Notification [INFO] {Sender} {Timeout}: {Message}", Consts.PluginName, timeout, message);
             }
             catch (Exception ex)
             {
@@ -119,8 +121,8 @@ namespace Plugin.AlroTra.App.Extensions
                     return;
                 }
 
-                operationService.AddWarningMessage(message, "AlroTra", timeout);
-                Log.Information("Notification [WARN] {Sender} {Timeout}: {Message}", "AlroTra", timeout, message);
+                operationService.AddWarningMessage(message, Consts.PluginName, timeout);
+                Log.Information("Notification [WARN] {Sender} {Timeout}: {Message}", Consts.PluginName, timeout, message);
             }
             catch (Exception ex)
             {

@@ -110,17 +110,17 @@ namespace Plugin.AlroTra.App.Handlers
                 // Matches a tag like "%duration:45%"; the digits may be empty, as in
                 // "%duration:%".
                 var regex = new Regex(@"(%(duration):\d*%)");
-                var match = regex.Matches(orderComment);
+                var matches = regex.Matches(orderComment);
                 // The tag is applied only when it appears exactly once; zero or several tags leave
                 // the order untouched.
-                if (match.Count == 1)
+                if (matches.Count == 1)
                 {
                     // Only the tag text is removed; any surrounding spaces stay in the comment.
-                    var newComment = orderComment.Replace(match[0].Value, string.Empty);
+                    var newComment = orderComment.Replace(matches[0].Value, string.Empty);
                     // Stripping "%" and "duration:" from "%duration:45%" leaves "45";
                     // "%duration:%" leaves an empty string, parsing fails and nothing is changed
                     // or logged.
-                    if (int.TryParse(match[0].Value.Replace("%", string.Empty).Replace("duration:", string.Empty), out var duration))
+                    if (int.TryParse(matches[0].Value.Replace("%", string.Empty).Replace("duration:", string.Empty), out var duration))
                     {
                         // The order may be locked by another editor; each lock failure waits 5
                         // seconds, for up to 20 retries, about 100 seconds in all, and the last

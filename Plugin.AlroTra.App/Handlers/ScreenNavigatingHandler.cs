@@ -24,11 +24,10 @@ namespace Plugin.AlroTra.App.Handlers
         /// </summary>
         internal ScreenNavigatingHandler()
         {
-            var compositeDisposable = new CompositeDisposable
-                                          {
-                                              PluginContext.Notifications.NavigatingToPaymentScreen.Subscribe(OnNavigatingToPaymentScreen)
-                                          };
-            _subscription = compositeDisposable;
+            _subscription = new CompositeDisposable
+                                {
+                                    PluginContext.Notifications.NavigatingToPaymentScreen.Subscribe(OnNavigatingToPaymentScreen)
+                                };
         }
 
         /// <summary>

@@ -46,9 +46,8 @@ public sealed class AuthenticationClient : Base.BaseClient, IAuthenticationClien
                 .AddHeader("Accept", "application/json")
                 .AddBody(body);
             
-            // The response is cached for two hours by LazyCache, so later calls reuse the token
-            // without hitting the service; a failed response may also be cached, depending on
-            // CachedExecute.
+            // A successful response is cached for two hours by LazyCache, so later calls reuse the
+            // token without hitting the service; CachedExecute does not keep a failed response.
             return RestClient.CachedExecute<ResponseData<AuthData>>(request, Logger, AppCache, TimeSpan.FromHours(2));
         }
         catch (Exception ex)

@@ -54,7 +54,7 @@ namespace Plugin.AlroTra.App.Extensions
         /// Тип источника
         /// </typeparam>
         /// <returns>
-        /// Стока в формате XML
+        /// Строка в формате XML
         /// </returns>
         public static string ToXml<T>(this T source)
             where T : class
